@@ -22,7 +22,7 @@ namespace TortaVex
     //log4net for debugging   
     internal static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-    private static System.Text.Encoding DefaultEnc = new System.Text.ASCIIEncoding();
+    private static System.Text.Encoding DefaultEnc = new System.Text.UTF8Encoding();
 
     /// <summary>
     /// Expected fragment count, set only by the (numFrag, msgSeq) constructor, so after the message

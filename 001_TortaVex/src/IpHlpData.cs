@@ -56,4 +56,70 @@ namespace TortaVex
         IpDadStateDeprecated,
         IpDadStatePreferred,
     };
+
+    public enum GAA_FLAGS
+    {
+        GAA_FLAG_DEFAULT = 0,
+    };
+
+    public enum IF_TYPE
+    {
+        IF_TYPE_SOFTWARE_LOOPBACK = 24,
+    };
+
+    public enum IP_OPER_STATUS
+    {
+        IfOperStatusUp = 1,
+        IfOperStatusDown = 2,
+    };
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct SOCKET_ADDRESS
+    {
+        public IntPtr lpSockAddr;
+        public int iSockaddrLength;
+    };
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct IP_ADAPTER_UNICAST_ADDRESS
+    {
+        public uint Length;
+        public uint Flags;
+        public IntPtr Next;
+        public SOCKET_ADDRESS Address;
+        public IP_PREFIX_ORIGIN PrefixOrigin;
+        public IP_SUFFIX_ORIGIN SuffixOrigin;
+        public IP_DAD_STATE DadState;
+        public uint ValidLifetime;
+        public uint PreferredLifetime;
+        public uint LeaseLifetime;
+    };
+
+    /// <summary>
+    /// IP_ADAPTER_ADDRESSES as Windows XP and Server 2003 lay it out, up to OperStatus.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct IP_ADAPTER_ADDRESSES_XP2K3
+    {
+        public uint Length;
+        public uint IfIndex;
+        public IntPtr Next;
+        public IntPtr AdapterName;
+        public IntPtr FirstUnicastAddress;
+        public IntPtr FirstAnycastAddress;
+        public IntPtr FirstMulticastAddress;
+        public IntPtr FirstDnsServerAddress;
+        public IntPtr DnsSuffix;
+        public IntPtr Description;
+        public IntPtr FriendlyName;
+
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = IpHlpConstants.MAX_ADAPTER_ADDRESS_LENGTH)]
+        public byte[] PhysicalAddress;
+
+        public uint PhysicalAddressLength;
+        public uint Flags;
+        public uint Mtu;
+        public uint IfType;
+        public uint OperStatus;
+    };
 }

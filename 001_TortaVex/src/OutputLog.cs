@@ -24,6 +24,7 @@ namespace TortaVex
 
             string timestamp = Timestamp();
             string combinedMsg = string.Format("{0}:  {1}", timestamp, message);
+            Debug.Write(combinedMsg);
         }
 
         [Conditional("DEBUG")]
@@ -36,6 +37,7 @@ namespace TortaVex
 
             string timestamp = Timestamp();
             string combinedMsg = string.Format("{0}:  {1}", timestamp, message);
+            Debug.Write(combinedMsg);
         }
 
         [Conditional("DEBUG")]
@@ -45,6 +47,7 @@ namespace TortaVex
 
             string timestamp = Timestamp();
             string combinedMsg = string.Format("{0}:  {1}", timestamp, message);
+            Debug.WriteLine(combinedMsg);
         }
 
         [Conditional("DEBUG")]
@@ -57,6 +60,7 @@ namespace TortaVex
 
             string timestamp = Timestamp();
             string combinedMsg = string.Format("{0}:  {1}", timestamp, message);
+            Debug.WriteLine(combinedMsg);
         }
     }
 }

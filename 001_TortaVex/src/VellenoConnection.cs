@@ -57,7 +57,7 @@ namespace TortaVex
             _TcpSocket = socket;
             _UdpSocket = udpSocket;
     		_appInterfaceType = (int)ifType;
-            _interfaceType = (int)VellenoInterfaceType.bifUnknown;
+            _interfaceType = (int)VellenoInterfaceType.None;
             _createDate = DateTime.Now;
             _lastIncomingTime = DateTime.Now;
 		}
@@ -117,7 +117,7 @@ namespace TortaVex
 					int receivingInterface = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
                     int sendingInterface = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
 
-                    if (_interfaceType == (int)VellenoInterfaceType.bifUnknown && receivingInterface != (int)VellenoInterfaceType.bifUnknown)
+                    if (_interfaceType == (int)VellenoInterfaceType.None && receivingInterface != (int)VellenoInterfaceType.None)
                     {
                         _interfaceType = receivingInterface;
                     }
@@ -125,7 +125,7 @@ namespace TortaVex
 					{
 						switch (messageType)
 						{
-							case (int)VellenoMessageType.Fragment:
+							case (int)MessageType.LowLevelFragment:
 								{
 									byte[] data = stream2.ReadBytes(size);
                                     stream2.Close();

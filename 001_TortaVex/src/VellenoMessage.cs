@@ -140,9 +140,9 @@ namespace TortaVex
 
         string tmpStr = Encoding.UTF8.GetString(reader.ReadBytes(strLen));
 
-        // Only the first two '|'-separated pieces are kept; a string without '|' makes the index
-        // throw, which is caught below and leaves the text and binary data unset.
-        string[] strSplit = tmpStr.Split('|');
+        // The sender ends at the first '|' and the text keeps any '|' of its own; a string without
+        // '|' makes the index throw, which is caught below and leaves the text and binary data unset.
+        string[] strSplit = tmpStr.Split(new char[] { '|' }, 2);
         _fromComputer = strSplit[0];
         _textData = strSplit[1];
         // A binLen of 0 gives an empty block, not null.

@@ -139,12 +139,4 @@ namespace TortaVex
     UDP = 30200,
     TCP = 30201
   }
-  public enum PortMappingTransportProtocol
-  {
-    UDP = 0x01, TCP = 0x02, Both = UDP | TCP
-  }
-  public enum PortMappingStatus
-  {
-    Unmapped, Trying, Mapped
-  }
 }

@@ -31,7 +31,7 @@ namespace TorlaRo
 
 		#region CTOR's
 
-		public PhotoAlbum(string path) : base( path ,"")
+		public PhotoAlbum(string path) : this( path ,"")
 		{
 		}
 
