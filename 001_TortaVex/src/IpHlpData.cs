@@ -69,8 +69,6 @@ namespace TortaVex
 
     public enum IP_OPER_STATUS
     {
-        IfOperStatusUp = 1,
-        IfOperStatusDown = 2,
     };
 
     [StructLayout(LayoutKind.Sequential)]
