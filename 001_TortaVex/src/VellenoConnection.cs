@@ -100,9 +100,9 @@ namespace TortaVex
         }
 		public void ProcessMessages(TortaVexManager mgr)
 		{
-			try
+			foreach (Data d in _incomingPackets)
 			{
-				foreach (Data d in _incomingPackets)
+				try
 				{
 					_lastIncomingTime = DateTime.Now;
 					FragmentedMessage fragmentedMessage = null;
@@ -160,11 +160,11 @@ namespace TortaVex
 						}
 					}
 				}
+				catch (Exception ex)
+				{
+					log.ErrorFormat("Connection.ProcessMessages - Exception: {0}", ex.Message);			
+				}
 
-			}
-			catch (Exception ex)
-			{
-				log.ErrorFormat("Connection.ProcessMessages - Exception: {0}", ex.Message);			
 			}
 
 			_incomingPackets.Clear();
