@@ -42,14 +42,14 @@ namespace TorlaRo
 			this.LastWrite = di.LastWriteTime;
 			this._List = new ArrayList();
 			this._RootAlbum = false;
-			this._AlbumType = 2;
+			this._AlbumType = (int)TorlaRo.AlbumType.AlbumsOnly;
 		}
         public PhotoAlbum(string path, string guid, DateTime lastwrite)
             : base(path, guid, lastwrite)
 		{
 			this._List = new ArrayList();
 			this._RootAlbum = false;
-			this._AlbumType = 2;
+			this._AlbumType = (int)TorlaRo.AlbumType.AlbumsOnly;
 		}
 
 
@@ -164,10 +164,10 @@ namespace TorlaRo
 			get
 			{
 				AlbumType t = TorlaRo.AlbumType.AlbumsOnly;
-                if (this._AlbumType == 3)
+                if (this._AlbumType == (int)TorlaRo.AlbumType.AlbumsPhotos)
                 {
                    t = TorlaRo.AlbumType.AlbumsPhotos;
-                } else if (this._AlbumType == 1)
+                } else if (this._AlbumType == (int)TorlaRo.AlbumType.PhotosOnly)
                 {
                    t = TorlaRo.AlbumType.PhotosOnly;
                 }
@@ -357,11 +357,11 @@ namespace TorlaRo
 		{
 			switch( type )
 			{
-				case 2:
+				case (int)TorlaRo.AlbumType.AlbumsOnly:
 					return TorlaRo.AlbumType.AlbumsOnly.ToString();
-				case 3:
+				case (int)TorlaRo.AlbumType.AlbumsPhotos:
 					return TorlaRo.AlbumType.AlbumsPhotos.ToString();
-				case 1:
+				case (int)TorlaRo.AlbumType.PhotosOnly:
 					return TorlaRo.AlbumType.PhotosOnly.ToString();
 				default:
 					break;

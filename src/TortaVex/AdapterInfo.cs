@@ -77,11 +77,11 @@ namespace TortaVex
 
                             IPAddress sockaddr = null;
                             SOCKADDR sa = (SOCKADDR)Marshal.PtrToStructure(sock.lpSockAddr, typeof(SOCKADDR));
-                            if (sa.sa_family == 2) // IPV4
+                            if (sa.sa_family == (int)AddressFamily.InterNetwork)
                             {
                                 sockaddr = new IPAddress(sa.sa_data);
                             }
-                            else if (sa.sa_family == 23) // IPV6
+                            else if (sa.sa_family == (int)AddressFamily.InterNetworkV6)
                             {
                                 SOCKADDRIPV6 s2 = (SOCKADDRIPV6)Marshal.PtrToStructure(sock.lpSockAddr, typeof(SOCKADDRIPV6));
                                 sockaddr = new IPAddress(s2.sa_data);

@@ -131,7 +131,7 @@ namespace TortaVex
 
         writer.Write(IPAddress.HostToNetworkOrder(VellenoMessage.MSG_LOWLEVEL_VERSION)); //version
         writer.Write(IPAddress.HostToNetworkOrder(_messageSequence));
-        writer.Write(IPAddress.HostToNetworkOrder(52)); //fragment data
+        writer.Write(IPAddress.HostToNetworkOrder((int)MessageType.LowLevelFragment)); //fragment data
         writer.Write(IPAddress.HostToNetworkOrder(fragSeq)); //fragment number
         // Total comes from the current map size, not from _numFragments.
         writer.Write(IPAddress.HostToNetworkOrder(_fragments.Count)); //num frags total

@@ -68,7 +68,7 @@ namespace TortaVex
         public TortaVexworkInterface(Socket sock, int nextIntf, VellenoInterfaceType ifType)
         {
             //Create a receive buffer for this interface
-            _ReceiveBuffer = new byte[32768];
+            _ReceiveBuffer = new byte[(int)NetworkConstants.TEMP_BUFFER_SIZE];
 
             _appInterfaceType = ifType;
             _Socket = sock;
