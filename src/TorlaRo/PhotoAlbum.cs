@@ -269,7 +269,7 @@ namespace TorlaRo
 		public virtual void Add(PhotoItem pi)
 		{
 			// Should not have duplicates in the album ( for now anyway )
-			if (this.FindMember(pi.Path) != (object) null)
+			if (this.FindMember(pi.Path) != null)
 			{
 				PhotoAlbum.log.InfoFormat("Add - Not adding photo item [{0}] to album [{1}] because already exists in album",
 					pi.Path, this.Caption);
@@ -322,7 +322,7 @@ namespace TorlaRo
 
 		protected int GetNewIdxDown( int idx ) //only evalutates lower items
 		{
-			PhotoItem pi = this[idx] as PhotoItem;
+			PhotoItem pi = this[idx];
 			for ( int i = idx; i > 0; i-- )
 			{
 				if ( this[i-1].CompareTo(pi) <= 0 )
@@ -333,7 +333,7 @@ namespace TorlaRo
 
 		protected int GetNewIdxUp( int idx ) //only evalutates higher items
 		{
-			PhotoItem pi = this[idx] as PhotoItem;
+			PhotoItem pi = this[idx];
 			for ( int i = idx; i < this.Count - 1; i++ )
 			{
 				if ( this[i+1].CompareTo( pi ) >= 0)
@@ -372,7 +372,7 @@ namespace TorlaRo
 		{
             for (int i = 0; i < this._List.Count; i++)
             {
-                ((PhotoItem)this[i]).Dispose();
+                this[i].Dispose();
             }
             base.Dispose(disposing);
         }

@@ -36,12 +36,8 @@ namespace TortaVex
 
             foreach (IP_ADAPTER_ADDRESSES_XP2K3 aa in addr)
             {
-                string adapter_name = Marshal.PtrToStringAnsi(aa.AdapterName);
                 string friendly_name = Marshal.PtrToStringAuto(aa.FriendlyName);
-                string desc = Marshal.PtrToStringAuto(aa.Description);
-                string dns_suffix = Marshal.PtrToStringAuto(aa.DnsSuffix);
                 IF_TYPE if_type = (IF_TYPE)aa.IfType;
-                IP_OPER_STATUS oper = (IP_OPER_STATUS)aa.OperStatus;
 
                 // loop back adapters lack any mac address
                 // ignore them

@@ -101,8 +101,7 @@ namespace TortaVex
 
         writer.Flush();
          
-        byte[] bbb = stream.ToArray();
-        Data newData = new Data(bbb, true);
+        Data newData = new Data(stream.ToArray(), true);
 
         _fragments.Add(0, newData); //only 1 frag for now
 
@@ -143,8 +142,7 @@ namespace TortaVex
 
         writer.Flush();
 
-        byte[] bbb = stream.ToArray();
-        data = new Data(bbb, true);
+        data = new Data(stream.ToArray(), true);
 
         writer.Close();
         stream.Close();

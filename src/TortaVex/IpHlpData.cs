@@ -67,10 +67,6 @@ namespace TortaVex
         IF_TYPE_SOFTWARE_LOOPBACK = 24,
     };
 
-    public enum IP_OPER_STATUS
-    {
-    };
-
     [StructLayout(LayoutKind.Sequential)]
     public struct SOCKET_ADDRESS
     {

@@ -9,9 +9,7 @@ namespace TortaVex
 
         protected static string Timestamp()
         {
-            DateTime d = DateTime.Now;
-            string s = d.ToString(F);
-            return s;
+            return DateTime.Now.ToString(F);
         }
     }
 

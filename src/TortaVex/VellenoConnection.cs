@@ -181,7 +181,7 @@ namespace TortaVex
 				Data p = fragmentedMessage.GetFragment(0, _appInterfaceType);
                 if (_TcpSocket != null)
                 {
-                    _TcpSocket.Write(p.ByteArray, -1, (long)0);
+                    _TcpSocket.Write(p.ByteArray, -1, 0);
                 }
                 if (_UdpSocket != null)
                 {
@@ -200,7 +200,7 @@ namespace TortaVex
         {
             try
             {
-                _TcpSocket.Write(data, -1, (long)0);
+                _TcpSocket.Write(data, -1, 0);
             }
             catch (Exception ex)
             {
