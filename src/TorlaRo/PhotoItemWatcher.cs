@@ -15,7 +15,7 @@ namespace TorlaRo
         public WatchPhotoItemHandler WatchPhotoItemEvent;
         internal readonly static ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        private FileSystemWatcher _PhotoItemWatcher;
+        private FileSystemWatcher _FileSystemWatcher;
         private PhotoItem _PhotoItemToWatch;
 
         public PhotoItemWatcher(PhotoItem pi)
@@ -25,24 +25,24 @@ namespace TorlaRo
             
             string path =pi.Path;
                
-            _PhotoItemWatcher = new FileSystemWatcher(path);
-            _PhotoItemWatcher.IncludeSubdirectories = false;
-            _PhotoItemWatcher.InternalBufferSize =40960;
-            _PhotoItemWatcher.NotifyFilter = (NotifyFilters.FileName
+            _FileSystemWatcher = new FileSystemWatcher(path);
+            _FileSystemWatcher.IncludeSubdirectories = false;
+            _FileSystemWatcher.InternalBufferSize =40960;
+            _FileSystemWatcher.NotifyFilter = (NotifyFilters.FileName
               | (NotifyFilters.DirectoryName
               | (NotifyFilters.Size
               | (NotifyFilters.LastWrite
               | (NotifyFilters.LastAccess | NotifyFilters.Security)))));
 
-            _PhotoItemWatcher.Error += new ErrorEventHandler(_PhotoItemWatcher_Error);
-            _PhotoItemWatcher.Changed += new FileSystemEventHandler(PhotoItemWatcher_Changed);
-            _PhotoItemWatcher.Created += new FileSystemEventHandler(PhotoItemWatcher_Created);
-            _PhotoItemWatcher.Deleted += new FileSystemEventHandler(PhotoItemWatcher_Deleted);
-            _PhotoItemWatcher.Renamed += new RenamedEventHandler(PhotoItemWatcher_Renamed);
-            _PhotoItemWatcher.EnableRaisingEvents = true;
+            _FileSystemWatcher.Error += new ErrorEventHandler(_FileSystemWatcher_Error);
+            _FileSystemWatcher.Changed += new FileSystemEventHandler(PhotoItemWatcher_Changed);
+            _FileSystemWatcher.Created += new FileSystemEventHandler(PhotoItemWatcher_Created);
+            _FileSystemWatcher.Deleted += new FileSystemEventHandler(PhotoItemWatcher_Deleted);
+            _FileSystemWatcher.Renamed += new RenamedEventHandler(PhotoItemWatcher_Renamed);
+            _FileSystemWatcher.EnableRaisingEvents = true;
         }
 
-        private void _PhotoItemWatcher_Error(object sender, ErrorEventArgs e)
+        private void _FileSystemWatcher_Error(object sender, ErrorEventArgs e)
         {
             string path = "";
             if (_PhotoItemToWatch != null)
@@ -56,14 +56,14 @@ namespace TorlaRo
         protected void Dispose(bool disposing)
         {
 
-                _PhotoItemWatcher.EnableRaisingEvents = false;
-                _PhotoItemWatcher.Changed -= new FileSystemEventHandler(PhotoItemWatcher_Changed);
-                _PhotoItemWatcher.Created -= new FileSystemEventHandler(PhotoItemWatcher_Created);
-                _PhotoItemWatcher.Deleted -= new FileSystemEventHandler(PhotoItemWatcher_Deleted);
-                _PhotoItemWatcher.Renamed -= new RenamedEventHandler(PhotoItemWatcher_Renamed);
-                if (_PhotoItemWatcher != null)
+                _FileSystemWatcher.EnableRaisingEvents = false;
+                _FileSystemWatcher.Changed -= new FileSystemEventHandler(PhotoItemWatcher_Changed);
+                _FileSystemWatcher.Created -= new FileSystemEventHandler(PhotoItemWatcher_Created);
+                _FileSystemWatcher.Deleted -= new FileSystemEventHandler(PhotoItemWatcher_Deleted);
+                _FileSystemWatcher.Renamed -= new RenamedEventHandler(PhotoItemWatcher_Renamed);
+                if (_FileSystemWatcher != null)
                 {
-                    _PhotoItemWatcher.Dispose();
+                    _FileSystemWatcher.Dispose();
                 }
 
 

@@ -2,7 +2,7 @@
  * Packs a VellenoMessage into a big-endian byte record stored as fragment 0, wraps a stored
  * fragment in a fragment header for sending, and rebuilds a message from fragment 0 once enough
  * fragments are held. On the sending side, the message constructor runs first and GetFragment is
- * called after it. On the receiving side, the fragment map is filled through Fragements and
+ * called after it. On the receiving side, the fragment map is filled through Fragments and
  * GetMessage is called afterwards. Both sides share the sequence numbers and the map keyed by
  * fragment number.
  */
@@ -34,7 +34,7 @@ namespace TortaVex
     //map of frag seq to Data bytes
     Dictionary<int, Data> _fragments;
 
-    public Dictionary<int, Data> Fragements
+    public Dictionary<int, Data> Fragments
     {
       get { return _fragments; }
     }

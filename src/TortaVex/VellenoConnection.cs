@@ -107,28 +107,28 @@ namespace TortaVex
 					_lastIncomingTime = DateTime.Now;
 					FragmentedMessage fragmentedMessage = null;
 					MemoryStream vellenoHeader = new MemoryStream(d.ByteArray);
-					BinaryReader stream2 = new BinaryReader(vellenoHeader);
-					int magic = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int messageId = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int messageType = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int seq = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int prot = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int size = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-					int receivingInterface = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
-                    int sendingInterface = IPAddress.NetworkToHostOrder(stream2.ReadInt32());
+					BinaryReader reader = new BinaryReader(vellenoHeader);
+					int version = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int messageId = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int messageType = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int seq = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int numFragments = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int size = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+					int senderInterfaceType = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                    int ackSequence = IPAddress.NetworkToHostOrder(reader.ReadInt32());
 
-                    if (_interfaceType == (int)VellenoInterfaceType.None && receivingInterface != (int)VellenoInterfaceType.None)
+                    if (_interfaceType == (int)VellenoInterfaceType.None && senderInterfaceType != (int)VellenoInterfaceType.None)
                     {
-                        _interfaceType = receivingInterface;
+                        _interfaceType = senderInterfaceType;
                     }
-					if (_appInterfaceType != receivingInterface)
+					if (_appInterfaceType != senderInterfaceType)
 					{
 						switch (messageType)
 						{
 							case (int)MessageType.LowLevelFragment:
 								{
-									byte[] data = stream2.ReadBytes(size);
-                                    stream2.Close();
+									byte[] data = reader.ReadBytes(size);
+                                    reader.Close();
                                     vellenoHeader.Close();
 									if (_incomingMessages.ContainsKey(messageId))
 									{
@@ -136,13 +136,13 @@ namespace TortaVex
 									}
 									if (fragmentedMessage == null)
 									{
-										fragmentedMessage = new FragmentedMessage(prot, messageId);
+										fragmentedMessage = new FragmentedMessage(numFragments, messageId);
 										_incomingMessages.Add(messageId, fragmentedMessage);
 									}
-									if (!fragmentedMessage.Fragements.ContainsKey(seq))
+									if (!fragmentedMessage.Fragments.ContainsKey(seq))
 									{
 
-										fragmentedMessage.Fragements.Add(seq, new Data(data));
+										fragmentedMessage.Fragments.Add(seq, new Data(data));
 									}
 
 									VellenoMessage message = fragmentedMessage.GetMessage(_IpEp);
